@@ -280,9 +280,10 @@ namespace GalriLia
 
         private void updateOutline(View currentView, ref VertexPositionColor[] corners, ref short[] indices)
         {
-            // get bounding box coords and unproject them to get the world coordinates
-            Vector3 topLeft = myOverlay.Unproject(currentView.X, currentView.Y, 0);
-            Vector3 bottomRight = myOverlay.Unproject(currentView.X + currentView.Width, currentView.Y + currentView.Height, 0);
+            // get bounding box coords and unproject them to get the world coordinates, halfway
+            // into the depth range, since points on the near plane are clipped
+            Vector3 topLeft = myOverlay.Unproject(currentView.X, currentView.Y, 0.5f);
+            Vector3 bottomRight = myOverlay.Unproject(currentView.X + currentView.Width, currentView.Y + currentView.Height, 0.5f);
 
 
             corners[0].Position = topLeft;
@@ -333,12 +334,12 @@ namespace GalriLia
 
             // use the overlay's unproject method to build a box in 2d screen space innto 3d world space
             // which we will use with the overlay's world matrix to create our outline
-            Vector3 left = myOverlay.Unproject(middleX - offset, middleY, 0);
+            Vector3 left = myOverlay.Unproject(middleX - offset, middleY, 0.5f);
             // The extra pixel on the right and bottom ends makes the cross symmetric around the
             // centre pixel.
-            Vector3 right = myOverlay.Unproject(middleX + offset + 1, middleY, 0);
-            Vector3 top = myOverlay.Unproject(middleX, middleY - offset, 0);
-            Vector3 bottom = myOverlay.Unproject(middleX, middleY + offset + 1, 0);
+            Vector3 right = myOverlay.Unproject(middleX + offset + 1, middleY, 0.5f);
+            Vector3 top = myOverlay.Unproject(middleX, middleY - offset, 0.5f);
+            Vector3 bottom = myOverlay.Unproject(middleX, middleY + offset + 1, 0.5f);
 
             edges[0].Position = left;
             edges[1].Position = right;

@@ -199,7 +199,7 @@ namespace GalriLia
         private void update()
         {
             myTransform = myNegatedPivotM * myScaleM;
-            myTransform = Matrix.Transform(myTransform, myRotationQ);
+            myTransform = myTransform * Matrix.CreateFromQuaternion(myRotationQ);
             myTransform = myTransform * myPivotM * myTranslationM;
         }
     }

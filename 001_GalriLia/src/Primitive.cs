@@ -357,7 +357,7 @@ namespace GalriLia {
 		/// </summary>
 		/// <param name="sender">The sender of the event</param>
 		/// <param name="e">The event contents</param>
-		public void FillModeChanged(Object sender, FillModeEventArgs e) {
+		public void FillModeChanged(object sender, FillModeEventArgs e) {
 			// These handlers go through the properties so that overrides in derived shapes also
 			// recolor their vertices.
 			FillMode = e.FillMode;
@@ -368,7 +368,7 @@ namespace GalriLia {
 		/// </summary>
 		/// <param name="sender">The sender of the event</param>
 		/// <param name="e">The event contents</param>
-		public void FillColorChanged(Object sender, ColorEventArgs e) {
+		public void FillColorChanged(object sender, ColorEventArgs e) {
 			FillColor = e.Color;
 		}
 
@@ -377,7 +377,7 @@ namespace GalriLia {
 		/// </summary>
 		/// <param name="sender">The sender of the event</param>
 		/// <param name="e">The event contents</param>
-		public void ShadingColorChanged(Object sender, ColorEventArgs e) {
+		public void ShadingColorChanged(object sender, ColorEventArgs e) {
 			ShadingColor = e.Color;
 		}
 
@@ -386,7 +386,7 @@ namespace GalriLia {
 		/// </summary>
 		/// <param name="sender">The sender of the event</param>
 		/// <param name="e">The event contents</param>
-		public void ShadingChanged(Object sender, BoolEventArgs e) {
+		public void ShadingChanged(object sender, BoolEventArgs e) {
 			Shading = e.Bool;
 		}
 

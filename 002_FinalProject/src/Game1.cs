@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
@@ -18,13 +17,13 @@ namespace FinalProject
         private SoundEffect mySong;
         private SoundEffectInstance mySongInstance;
         private bool myGamePaused;
+        private bool myStartPressed;
         private double mySecondsElapsed;
 
         //Constructor
         public Game1()
         {
             myGraphics = new GraphicsDeviceManager(this);
-            myGraphics.PreferMultiSampling = true;
             myDisplay = new Display();           
             Content.RootDirectory = "Content";
         }
@@ -35,6 +34,8 @@ namespace FinalProject
             // the screen at native resolution.
             myGraphics.PreferredBackBufferWidth = myGraphics.GraphicsDevice.DisplayMode.Width;
             myGraphics.PreferredBackBufferHeight = myGraphics.GraphicsDevice.DisplayMode.Height;
+            // Asked for once the device exists, so it takes the most samples the device offers.
+            myGraphics.PreferMultiSampling = true;
             myGraphics.ApplyChanges();
             // The display sets up its views only after the new buffer size is applied, so their
             // sizes come from the final resolution.
@@ -86,15 +87,16 @@ namespace FinalProject
             if (GamePad.GetState(PlayerIndex.One).Buttons.Back == ButtonState.Pressed)
                 this.Exit();
 
-            // The button state is read every frame, so holding Start flips the pause flag on each
-            // frame it stays pressed.
-            if (GamePad.GetState(PlayerIndex.One).Buttons.Start == ButtonState.Pressed)
+            // The pause flag flips only on the frame Start goes down, so one press is one change.
+            bool startPressed = GamePad.GetState(PlayerIndex.One).Buttons.Start == ButtonState.Pressed;
+            if (startPressed && !myStartPressed)
             {
                 if (myGamePaused)
                     myGamePaused = false;
                 else
                     myGamePaused = true;
             }
+            myStartPressed = startPressed;
 
             // While paused, game objects are skipped but base.Update still runs, so framework
             // components keep updating.
