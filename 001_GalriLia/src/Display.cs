@@ -111,8 +111,13 @@ namespace GalriLia
         /// </summary>
         private void Graphics_DeviceReset(object sender, EventArgs e)
         {
+            // initViews fits each far plane to its viewport; the tank views keep their own.
+            float mainFarPlane = myFirstMainView.FarPlane;
+            float auxFarPlane = myFirstAuxView.FarPlane;
             initViews();
             createSplitScreen();
+            myFirstMainView.FarPlane = mySecondMainView.FarPlane = mainFarPlane;
+            myFirstAuxView.FarPlane = mySecondAuxView.FarPlane = auxFarPlane;
             initHUD();
         }
 
