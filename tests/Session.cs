@@ -159,16 +159,16 @@ namespace Tests
             return control == "LeftTrigger" ? state.Triggers.Left > 0 : state.Triggers.Right > 0;
         }
 
-        private object member(string name)
+        public object Member(string name)
         {
             return Game.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Game);
         }
 
-        public GalriLia.Object[] Objects { get { return (GalriLia.Object[])member("myObjects"); } }
+        public GalriLia.Object[] Objects { get { return (GalriLia.Object[])Member("myObjects"); } }
         public Tank First { get { return (Tank)Objects[0]; } }
         public Tank Second { get { return (Tank)Objects[1]; } }
-        public Display Display { get { return (Display)member("myDisplay"); } }
-        public bool Paused { get { return (bool)member("myGamePaused"); } }
-        public GraphicsDeviceManager Graphics { get { return (GraphicsDeviceManager)member("myGraphics"); } }
+        public Display Display { get { return (Display)Member("myDisplay"); } }
+        public bool Paused { get { return (bool)Member("myGamePaused"); } }
+        public GraphicsDeviceManager Graphics { get { return (GraphicsDeviceManager)Member("myGraphics"); } }
     }
 }
