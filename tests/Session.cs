@@ -59,7 +59,9 @@ namespace Tests
             start.RedirectStandardError = true;
             using (Process child = Process.Start(start))
             {
-                string output = child.StandardOutput.ReadToEndAsync().Result + child.StandardError.ReadToEnd();
+                // Both streams are read at once, so a full one cannot stall the child.
+                System.Threading.Tasks.Task<string> errors = child.StandardError.ReadToEndAsync();
+                string output = child.StandardOutput.ReadToEnd() + errors.Result;
                 child.WaitForExit();
                 Assert.True(child.ExitCode == 0, output);
             }
