@@ -46,12 +46,17 @@ namespace Tests
                         session.Graphics.PreferredBackBufferHeight = 600;
                         session.Graphics.ApplyChanges();
                     }
-                    return session.Frame < 4;
+                    if (session.Frame == 4)
+                        session.Capture = true;
+                    return session.Pixels == null;
                 });
                 Display d = s.Display;
                 Assert.Equal(new[] { 400, 600, 400, 80, 720 },
                     new[] { d.FirstMainView.Width, d.FirstMainView.Height, d.SecondMainView.X, d.FirstAuxView.Width, d.SecondAuxView.X });
                 Assert.Equal(new[] { 100000f, 10000f }, new[] { d.SecondMainView.FarPlane, d.SecondAuxView.FarPlane });
+                // The HUD follows: the small view's outline and the crosshair at the new places.
+                Assert.True(s.Near(320, 40, Color.White));
+                Assert.True(s.Near(204, 300, Color.White));
             });
         }
     }

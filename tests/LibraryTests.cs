@@ -78,6 +78,28 @@ namespace Tests
         }
 
         [Fact]
+        public void AnObjectIsPlacedAfterItsModelsOwnRootTransform()
+        {
+            Session.Alone(() =>
+            {
+                Session.Play(x =>
+                {
+                    Model model = x.First.AmmoModel;
+                    model.Root.Transform = Matrix.CreateScale(2);
+                    GalriLia.Object shell = new GalriLia.Object();
+                    shell.Model = model;
+                    shell.Visible = true;
+                    shell.Translation = new Vector3(100, 0, 0);
+                    GalriLia.Object[] objects = { shell };
+                    shell.Update(0, ref objects);
+                    shell.PrepareDraw();
+                    Assert.Equal(Matrix.CreateScale(2) * Matrix.CreateTranslation(100, 0, 0), model.Root.Transform);
+                    return false;
+                });
+            });
+        }
+
+        [Fact]
         public void TheExampleDrawsTheRectangleAndTheAxisLabelsWhereItsViewProjectsThem()
         {
             Session.Alone(() =>

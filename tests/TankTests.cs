@@ -1,6 +1,8 @@
 using System;
+using System.Reflection;
 using GalriLia;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
 using Xunit;
 
 namespace Tests
@@ -94,19 +96,26 @@ namespace Tests
         {
             Session.Alone(() =>
             {
+                Vector3 hit = Vector3.Zero;
                 Session s = Session.Play(x =>
                 {
                     GalriLia.Object[] objects = x.Objects;
                     if (x.Frame == 1)
+                        x.Press(2, "LeftStickY", 1);
+                    // Destroyed while driving: it stops there, with its engine.
+                    if (x.Frame == 5)
                     {
                         x.Second.Armor = 3;
                         x.Second.Armor -= 5;
                         Assert.Equal(0, x.Second.Armor);
-                        x.Press(2, "LeftStickY", 1);
+                        hit = x.Second.Translation;
                     }
                     if (x.Frame == 10)
                     {
-                        Assert.Equal(new Vector3(0, 0, 3000), x.Second.Translation);
+                        Assert.Equal(hit, x.Second.Translation);
+                        SoundEffectInstance engine = (SoundEffectInstance)typeof(Tank)
+                            .GetField("myEngineSoundInstance", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(x.Second);
+                        Assert.Equal(SoundState.Paused, engine.State);
                         x.Second.Update(4, ref objects);
                         Assert.Equal(0, x.Second.Armor);
                         x.Second.Update(1, ref objects);
@@ -115,7 +124,7 @@ namespace Tests
                         Assert.Equal(100, x.Second.Armor);
                     return x.Frame < 60;
                 });
-                Assert.True(s.Second.Translation.Z < 3000);
+                Assert.True(s.Second.Translation.Z < hit.Z);
             });
         }
 

@@ -292,9 +292,9 @@ namespace GalriLia
             }
 
 
-            // The transform is applied on top of the model's own root transform, which is kept
-            // from when the Model was assigned.
-            myModel.Root.Transform = myXform.Transform * myRootOriginalTransform;
+            // The model's own root transform, kept from when the Model was assigned, comes first,
+            // so a scaled or turned root does not scale or turn the object's placement.
+            myModel.Root.Transform = myRootOriginalTransform * myXform.Transform;
             myModel.CopyAbsoluteBoneTransformsTo(myBoneTransforms);
             if (myView != null)
             {

@@ -119,6 +119,9 @@ namespace GalriLia {
                     myExplosionSound.Play(1, 0, 0);
                     myLargeVibrationTimeout = 0;
                     myDisabled = true;
+                    // The tank stops where it was hit, and its engine with it.
+                    Velocity = Vector3.Zero;
+                    myEngineSoundInstance.Pause();
                 }
                 // Set every frame while destroyed so a finishing small rumble cannot switch it
                 // off.
