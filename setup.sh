@@ -21,7 +21,7 @@ ln -sf "$(command -v ffmpeg)" /usr/local/bin/mgcb-ffmpeg
 # Restoring brings MonoGame and the content builder task, which installs the dotnet-mgcb tool; the
 # tool's bundled Assimp needs a newer glibc than Debian 12 has, so Debian's takes its place.
 dotnet restore FinalProject.slnx
-dotnet msbuild 002_FinalProject/FinalProject.csproj -t:RestoreContentCompiler -v:q
+dotnet msbuild FinalProject/FinalProject.csproj -t:RestoreContentCompiler -v:q
 arch=$(dpkg --print-architecture | sed 's/amd64/x64/')
 assimp=$(ls /usr/lib/*-linux-gnu/libassimp.so.5 | head -n 1)
 for tool in "${NUGET_PACKAGES:-$HOME/.nuget/packages}"/monogame.content.builder.task/3.8.3/build/dotnet-tools/.store/dotnet-mgcb/*/dotnet-mgcb/*/tools/*/any/runtimes/linux-$arch/native; do
