@@ -177,7 +177,6 @@ namespace GalriLia {
 			// This overload uses only the primitive's own transform with no parent matrix, so it
 			// fits only when this primitive is not nested.
 			BoundingSphere tempBSphere; // To store the Bounding Spheres.
-			Vector3 orthogonal; // Holds the orthogonal vector and the distance
 			// Vector from the ray origin to a sphere center. Once normalized, it is the direction
 			// returned to the caller.
 			Vector3 rayToCenter;

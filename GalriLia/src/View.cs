@@ -71,16 +71,12 @@ namespace GalriLia {
         /// X and Y are screen pixels and Z is depth from 0 (near plane) to 1 (far plane).
         /// </summary>
         public Vector3 Unproject(float X, float Y, float Z) {
-            Vector3 _worldPoint = myViewport.Unproject(new Vector3(X, Y, Z),
+            return myViewport.Unproject(new Vector3(X, Y, Z),
                 ProjectionMatrix, ViewMatrix, WorldMatrix);
-
-            return _worldPoint;
         }
 
         public Vector3 Project(Vector3 point) {
-            Vector3 _projectPoint = myViewport.Project(point, ProjectionMatrix, ViewMatrix, WorldMatrix);
-
-            return _projectPoint;
+            return myViewport.Project(point, ProjectionMatrix, ViewMatrix, WorldMatrix);
         }
 
         //-- Attributes to translate, rotate, scale the view.
