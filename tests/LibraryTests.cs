@@ -8,7 +8,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// Jobs 10 to 14: the library's classes as a caller uses them.
+    /// The library's classes as a caller uses them.
     /// </summary>
     public class LibraryTests
     {

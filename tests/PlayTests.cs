@@ -6,7 +6,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// Jobs 2 to 8, each played through the virtual pads of the stand-in.
+    /// The game played through the virtual pads of the stand-in.
     /// </summary>
     public class PlayTests
     {

@@ -8,8 +8,8 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// The rules that the gameplay jobs rest on; time is moved on by calling Tank.Update with the
-    /// seconds that a wait would take.
+    /// The tank's rules of aim, fire, reload, armor and collision; time is moved on by calling
+    /// Tank.Update with the seconds that a wait would take.
     /// </summary>
     public class TankTests
     {
